@@ -47,6 +47,8 @@ namespace QuickAccessRepairTool
 
             string displayVersion = GetDisplayVersion();
             string fileVersion = GetFileVersion();
+
+            lblTitle.Text = $"{title?.Title} Ver{displayVersion} ({fileVersion})";
         }
 
         private string GetDisplayVersion()
