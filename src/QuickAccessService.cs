@@ -84,20 +84,26 @@ namespace QuickAccessRepairTool
             // Explorer must be stopped before the live file is moved or overwritten.
             StopExplorer(log);
 
-            if (File.Exists(QuickAccessFilePath))
+            try
             {
-                // The current file is renamed rather than deleted, so the restore itself can be
-                // undone.
-                string before = QuickAccessFilePath + ".before_restore_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
-                File.Move(QuickAccessFilePath, before);
-                log("現在の管理ファイルを退避: " + Path.GetFileName(before));
+                if (File.Exists(QuickAccessFilePath))
+                {
+                    // The current file is renamed rather than deleted, so the restore itself can be
+                    // undone.
+                    string before = QuickAccessFilePath + ".before_restore_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+                    File.Move(QuickAccessFilePath, before);
+                    log("現在の管理ファイルを退避: " + Path.GetFileName(before));
+                }
+
+                File.Copy(backup, QuickAccessFilePath, true);
+
+                log("バックアップから復元しました: " + latest);
             }
-
-            File.Copy(backup, QuickAccessFilePath, true);
-
-            log("バックアップから復元しました: " + latest);
-
-            StartExplorer(log);
+            finally
+            {
+                // Explorer is started again even when a file step fails.
+                StartExplorer(log);
+            }
         }
 
         public void RestartExplorer(Action<string> log)
@@ -122,29 +128,39 @@ namespace QuickAccessRepairTool
 
             StopExplorer(log);
 
-            File.Move(QuickAccessFilePath, moved);
-            log("管理ファイルを一時退避: " + Path.GetFileName(moved));
-
-            StartExplorer(log);
+            try
+            {
+                File.Move(QuickAccessFilePath, moved);
+                log("管理ファイルを一時退避: " + Path.GetFileName(moved));
+            }
+            finally
+            {
+                StartExplorer(log);
+            }
             // Gives the restarted Explorer about 1.8 seconds to write its regenerated file before
             // it is stopped again.
             Thread.Sleep(1800);
 
             StopExplorer(log);
 
-            // File.Move throws if the destination exists, so any regenerated file must be renamed
-            // away before the original returns.
-            if (File.Exists(QuickAccessFilePath))
+            try
             {
-                string generated = QuickAccessFilePath + ".generated_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
-                File.Move(QuickAccessFilePath, generated);
-                log("自動生成された管理ファイルを保存: " + Path.GetFileName(generated));
+                // File.Move throws if the destination exists, so any regenerated file must be renamed
+                // away before the original returns.
+                if (File.Exists(QuickAccessFilePath))
+                {
+                    string generated = QuickAccessFilePath + ".generated_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+                    File.Move(QuickAccessFilePath, generated);
+                    log("自動生成された管理ファイルを保存: " + Path.GetFileName(generated));
+                }
+
+                File.Move(moved, QuickAccessFilePath);
+                log("元のピン留め情報を復元しました。");
             }
-
-            File.Move(moved, QuickAccessFilePath);
-            log("元のピン留め情報を復元しました。");
-
-            StartExplorer(log);
+            finally
+            {
+                StartExplorer(log);
+            }
             Thread.Sleep(1200);
         }
 

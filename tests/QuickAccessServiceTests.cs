@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace QuickAccessRepairTool.Tests
@@ -18,6 +19,24 @@ namespace QuickAccessRepairTool.Tests
             Assert.Throws<FileNotFoundException>(() => Service.RestoreLatestBackup(log.Add));
 
             Assert.Empty(log);
+        }
+
+        [Fact]
+        public void FileStepFailure_StillRestartsExplorer()
+        {
+            string latest = Path.Combine(Service.BackupRoot, "20260101_000000");
+            Directory.CreateDirectory(latest);
+            File.WriteAllBytes(Path.Combine(latest, QuickAccessService.QuickAccessFileName), new byte[] { 1 });
+            Assert.Throws<DirectoryNotFoundException>(() => Service.RestoreLatestBackup(log.Add));
+            Assert.Equal("Explorer を起動しています...", log[log.Count - 1]);
+
+            WriteLiveFile(1, 2, 3);
+            for (int i = 0; i < 10; i++)
+                Directory.CreateDirectory(LiveFile + ".repair_" + DateTime.Now.AddSeconds(i).ToString("yyyyMMdd_HHmmss"));
+            log.Clear();
+            Assert.ThrowsAny<IOException>(() => Service.RepairPreservingPins(log.Add));
+            Assert.Equal("Explorer を起動しています...", log[log.Count - 1]);
+            Thread.Sleep(1500); // lets the restarted Explorer stand-in finish before the profile is deleted
         }
 
         [Fact]
