@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Forms;
 
 namespace QuickAccessRepairTool
 {
@@ -196,8 +195,7 @@ namespace QuickAccessRepairTool
                 if (folder == null) throw new InvalidOperationException("対象フォルダーを Shell から開けません。");
 
                 dynamic shellFolder = folder;
-                dynamic self = shellFolder.Self;
-                self.InvokeVerb("pintohome");
+                shellFolder.Self.InvokeVerb("pintohome");
 
                 log("ピン留め要求を実行: " + folderPath);
             }
